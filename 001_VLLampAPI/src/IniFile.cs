@@ -8,10 +8,10 @@ namespace VLLampAPI
     public static class IniFile
     {
         /// <summary>
-        /// Resolved once, from the host executable's folder rather than the folder holding this
-        /// library.
+        /// Resolved once, from the host program's folder (its AppDomain base directory) rather than
+        /// the folder holding this library.
         /// </summary>
-        public static string strIniFilePath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "\\VLLampAPI.ini";
+        public static string strIniFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VLLampAPI.ini");
         
         /// <summary>
         /// Renvoie le chemin d'accés du fichier de configuration

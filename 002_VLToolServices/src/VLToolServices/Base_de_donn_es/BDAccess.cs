@@ -26,7 +26,7 @@ namespace VLToolServices.Base_de_données
                 OleDbConnection dbConn;
                 // A configured string that names a Jet database option is used as it is. Otherwise
                 // the path is rebuilt from the shared server path in the registry.
-                if (!VLToolServices.Classes_Statiques_Générales.Variables.ConnectionString.Contains("Jet OLEDB:Database"))
+                if (!Variables.ConnectionString.Contains("Jet OLEDB:Database"))
                 {
                     // When the registry value is absent, GetValue returns the default -1. The path
                     // then begins with "-1", Open fails, and the method logs the error and returns

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Threading;
 using VLLampAPI;
 using VLToolServices.Classes_Statiques_Générales;
+using Log = VLToolServices.Classes_Statiques_Générales.Log;
 
 namespace VLToolServices.Threads
 {

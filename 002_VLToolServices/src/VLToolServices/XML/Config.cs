@@ -16,14 +16,14 @@ namespace VLToolServices.XML
         private static XmlDocument _GetConfigDocument()
         {
             // Reloads the file on every call, so edits made on disk are seen without restarting.
-            // The path is the running executable's full path plus ".config". Returns null on
-            // failure, and callers then fail inside their own try block.
+            // The path is the service's executable (the assembly holding this class) plus
+            // ".config". Returns null on failure, and callers then fail inside their own try block.
             try
             {
                 // Declaration d'un document xml
                 XmlDocument configDoc = new XmlDocument();
                 // Lecture et chargement dans le document xml du fichier de configuration
-                configDoc.Load(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName + ".config");
+                configDoc.Load(System.Reflection.Assembly.GetExecutingAssembly().Location + ".config");
                 // returne le document
                 return configDoc;
             }
@@ -162,7 +162,7 @@ namespace VLToolServices.XML
                         objNode.InnerXml = "<value>" + strNewContent + "</value>";
                         // The file is saved only when a match is found, and only the first
                         // matching setting is changed.
-                        configDoc.Save(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName + ".config");
+                        configDoc.Save(System.Reflection.Assembly.GetExecutingAssembly().Location + ".config");
                         return true;
                     }
                 }

@@ -1,0 +1,20 @@
+using System.Linq;
+using VLToolServices.Classes_Statiques_Générales;
+using Xunit;
+
+namespace VLToolServices.Tests
+{
+    [Collection("service")]
+    public class SettingsTests
+    {
+        [Fact]
+        public void SetDBVariablesRefusesSettingsWithoutDBType()
+        {
+            var settings = new[] { ("ConnectionString", "Data Source=x"), ("TempsAvantVerif", "60"), ("PortGrouping", "1"), ("PortVLLamp", "2") };
+            TestSettings.Write(settings);
+            Assert.False(SettingApplication.SetDBVariables());
+            TestSettings.Write(settings.Concat(new[] { ("DBType", "SQLSERVER") }).ToArray());
+            Assert.True(SettingApplication.SetDBVariables());
+        }
+    }
+}
