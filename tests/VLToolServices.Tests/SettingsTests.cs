@@ -4,7 +4,6 @@ using Xunit;
 
 namespace VLToolServices.Tests
 {
-    [Collection("service")]
     public class SettingsTests
     {
         [Fact]

@@ -45,6 +45,7 @@ namespace VLToolServices.Threads
             bw.WorkerReportsProgress = true;
             bw.WorkerSupportsCancellation = true;
             bw.DoWork += new DoWorkEventHandler(bw_DoWork);
+            bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bw_RunWorkerCompleted);
             bw2.WorkerReportsProgress = true;
             bw2.WorkerSupportsCancellation = true;
             bw2.DoWork += new DoWorkEventHandler(bw_DoWork2);
@@ -179,6 +180,14 @@ namespace VLToolServices.Threads
             {
                 Log.WriteToLog("Problème dans le traitement de l'update du statut de la lumière", ex.ToString());
             }
+        }
+
+        /// <summary>
+        /// Fin du traitement d'un message : bw n'est plus occupé, le message suivant sera traité.
+        /// </summary>
+        private static void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            threadDemarrer = false;
         }
 
         /// <summary>

@@ -1,0 +1,2 @@
+// The service's state is static: its tests run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
