@@ -53,6 +53,7 @@ namespace VLToolServices.Threads
             bw.WorkerReportsProgress = true;
             bw.WorkerSupportsCancellation = true;
             bw.DoWork += new DoWorkEventHandler(bw_DoWork);
+            bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bw_RunWorkerCompleted);
             bw2.WorkerReportsProgress = true;
             bw2.WorkerSupportsCancellation = true;
             bw2.DoWork += new DoWorkEventHandler(bw_DoWork2);
@@ -120,6 +121,13 @@ namespace VLToolServices.Threads
             // own exceptions, so this line is reached after a failed run as well.
             threadDemarrer = false;
             dtLastExec = DateTime.Now;
+        }
+
+        /// <summary>
+        /// bw n'est plus occupé ici : une demande reçue pendant le traitement peut démarrer le suivant.
+        /// </summary>
+        private static void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
             if (threadQueue == true)
             {
                 threadQueue = false;
@@ -147,7 +155,7 @@ namespace VLToolServices.Threads
                 }
                 bool bTestTemps;
                 // Si on est dans les heures ouvrable et qu'il faut effectuer la vérif
-                if (dtLastExec.AddMinutes(Variables.TempsAvantVerif).Ticks > DateTime.Now.Ticks && DateTime.Now.Hour < 22 && DateTime.Now.Hour > 6)
+                if (dtLastExec.AddMinutes(Variables.TempsAvantVerif).Ticks <= DateTime.Now.Ticks && DateTime.Now.Hour < 22 && DateTime.Now.Hour > 6)
                 {
                     bTestTemps = true;
                 }

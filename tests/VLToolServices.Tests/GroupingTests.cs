@@ -1,0 +1,59 @@
+using System.Threading;
+using Xunit;
+
+namespace VLToolServices.Tests
+{
+    public class GroupingTests
+    {
+        private const int SqlServerPort = 47103;
+        private static bool sqlServerStarted;
+
+        private static string StartSqlServer()
+        {
+            string file = TestDatabase.Create("sqlserver");
+            if (!sqlServerStarted)
+            {
+                sqlServerStarted = true;
+                new Thread(() => SqlServerStandIn.Program.Main(new[] { SqlServerPort.ToString(), file })) { IsBackground = true }.Start();
+            }
+            TestService.Start("SQLSERVER", "Data Source=127.0.0.1," + SqlServerPort + ";User ID=sa;Password=x;Encrypt=false");
+            return file;
+        }
+
+        [Fact]
+        public void CleanUpOnSqlServerCopiesTheRecordingsThenDeletesTheGroupingRows()
+        {
+            string file = StartSqlServer();
+            Assert.Equal("SUCCESS", TestDatabase.RunCleanUp());
+            Assert.Equal("F|Group|A|3\nF|Group|B|3", TestDatabase.Rows(file, "Grouping"));
+            Assert.Equal("A|2026-12-01|10:00:00|marie\nB|2026-12-01|10:00:00|marie", TestDatabase.Rows(file, "Restrictions"));
+            Assert.Equal("A|2026-12-01|10:00:00\nB|2026-12-01|10:00:00", TestDatabase.Rows(file, "DOSSIERSEX"));
+            string dossiers = TestDatabase.Rows(file, "Dossiers");
+            Assert.Equal(dossiers.Split('\n')[0].Substring(1), dossiers.Split('\n')[1].Substring(1));
+            Assert.StartsWith("A|1|note|30|2026-12-01|", TestDatabase.Rows(file, "Annotations"));
+            TestDatabase.RunCleanUp();
+            Assert.Equal("", TestDatabase.Rows(file, "Grouping"));
+        }
+
+        [Fact]
+        public void RequestDuringARunGivesOneMoreRun()
+        {
+            string file = StartSqlServer();
+            TestService.Send(TestService.PortGrouping, "clean-up");
+            TestService.Send(TestService.PortGrouping, "clean-up");
+            for (int wait = 0; TestDatabase.Rows(file, "Grouping") != "" && wait < 100; wait++)
+                Thread.Sleep(100);
+            Assert.Equal("", TestDatabase.Rows(file, "Grouping"));
+        }
+
+        [Fact]
+        public void CleanUpOnSqlServerRollsBackWhenAnInsertIsRefused()
+        {
+            string file = StartSqlServer();
+            TestDatabase.Execute(file, "CREATE TRIGGER refuse BEFORE INSERT ON Restrictions BEGIN SELECT RAISE(ABORT, 'refused'); END;");
+            string before = TestDatabase.Rows(file, "Grouping") + TestDatabase.Rows(file, "Dossiers") + TestDatabase.Rows(file, "Annotations") + TestDatabase.Rows(file, "DOSSIERSEX");
+            TestDatabase.RunCleanUp();
+            Assert.Equal(before, TestDatabase.Rows(file, "Grouping") + TestDatabase.Rows(file, "Dossiers") + TestDatabase.Rows(file, "Annotations") + TestDatabase.Rows(file, "DOSSIERSEX"));
+        }
+    }
+}
