@@ -16,6 +16,9 @@ case "$(setting DBType | tr a-z A-Z)" in
     PORT=$(setting ConnectionString | sed -n 's/.*Data Source=[^;,]*,\([0-9]*\).*/\1/p')
     mono stubs/SqlServer/bin/Debug/net48/SqlServer.exe "${PORT:-1433}" "$DB" &
     STANDIN=$! ;;
+  ORACLE)
+    DB=$(setting ConnectionString | sed -n 's/.*Data Source=\([^;]*\).*/\1/p')
+    [ -f "$DB" ] || sqlite3 "$DB" < "$OUT/Base_de_donn_es/Schema.sql" ;;
 esac
 export MONO_IOMAP=all MONO_EVENTLOG_TYPE=local:$PWD/run/eventlog
 mono-service --no-daemon -l:$PWD/run/VLToolServices.lock -d:$OUT $OUT/VLToolServices.exe &

@@ -20,19 +20,35 @@ namespace VLToolServices.Tests
             return file;
         }
 
-        [Fact]
-        public void CleanUpOnSqlServerCopiesTheRecordingsThenDeletesTheGroupingRows()
+        // A has a copy of each of F's rows, F's rows now carry B, both Grouping rows are at 3.
+        private static void AssertGroupedFoldersIntegrated(string file)
         {
-            string file = StartSqlServer();
-            Assert.Equal("SUCCESS", TestDatabase.RunCleanUp());
             Assert.Equal("F|Group|A|3\nF|Group|B|3", TestDatabase.Rows(file, "Grouping"));
             Assert.Equal("A|2026-12-01|10:00:00|marie\nB|2026-12-01|10:00:00|marie", TestDatabase.Rows(file, "Restrictions"));
             Assert.Equal("A|2026-12-01|10:00:00\nB|2026-12-01|10:00:00", TestDatabase.Rows(file, "DOSSIERSEX"));
             string dossiers = TestDatabase.Rows(file, "Dossiers");
+            Assert.Equal("A|3|2026-12-01|120|1|3|0|500|0|marie|10:00:00|10:02:00|S1|pv.doc", dossiers.Split('\n')[0]);
             Assert.Equal(dossiers.Split('\n')[0].Substring(1), dossiers.Split('\n')[1].Substring(1));
             Assert.StartsWith("A|1|note|30|2026-12-01|", TestDatabase.Rows(file, "Annotations"));
+        }
+
+        [Fact]
+        public void CleanUpOnSqlServerIntegratesTheGroupedFoldersThenDeletesTheGroupingRows()
+        {
+            string file = StartSqlServer();
+            Assert.Equal("SUCCESS", TestDatabase.RunCleanUp());
+            AssertGroupedFoldersIntegrated(file);
             TestDatabase.RunCleanUp();
             Assert.Equal("", TestDatabase.Rows(file, "Grouping"));
+        }
+
+        [Fact]
+        public void CleanUpOnOracleIntegratesTheGroupedFolders()
+        {
+            string file = TestDatabase.Create("oracle");
+            TestService.Start("ORACLE", "Data Source=" + file);
+            Assert.Equal("SUCCESS", TestDatabase.RunCleanUp());
+            AssertGroupedFoldersIntegrated(file);
         }
 
         [Fact]
