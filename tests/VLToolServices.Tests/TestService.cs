@@ -18,6 +18,11 @@ namespace VLToolServices.Tests
         public static readonly StringWriter LampOutput = new StringWriter();
         private static bool started;
 
+        static TestService()
+        {
+            Console.SetOut(TextWriter.Synchronized(LampOutput));
+        }
+
         public static void Start(string dbType, string connectionString)
         {
             TestSettings.Write(("DBType", dbType), ("ConnectionString", connectionString), ("TempsAvantVerif", "60"),
@@ -27,7 +32,6 @@ namespace VLToolServices.Tests
             if (started)
                 return;
             started = true;
-            Console.SetOut(TextWriter.Synchronized(LampOutput));
             // As under mono-service, the service's workers run without the test runner's
             // synchronization context.
             SynchronizationContext.SetSynchronizationContext(null);
