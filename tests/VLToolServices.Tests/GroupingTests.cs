@@ -60,6 +60,7 @@ namespace VLToolServices.Tests
             for (int wait = 0; TestDatabase.Rows(file, "Grouping") != "" && wait < 100; wait++)
                 Thread.Sleep(100);
             Assert.Equal("", TestDatabase.Rows(file, "Grouping"));
+            TestDatabase.WaitForRunEnd();
         }
 
         [Fact]

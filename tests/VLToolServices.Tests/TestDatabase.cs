@@ -62,10 +62,18 @@ namespace VLToolServices.Tests
         /// <summary>Asks the grouping listener for a clean-up and waits until the run has ended.</summary>
         public static string RunCleanUp()
         {
+            WaitForRunEnd();
             string answer = TestService.Send(TestService.PortGrouping, "clean-up");
+            WaitForRunEnd();
+            return answer;
+        }
+
+        // The flag clears at the end of bw_DoWork, the worker a moment later.
+        public static void WaitForRunEnd()
+        {
             for (int wait = 0; ThreadGrouping.threadDemarrer && wait < 300; wait++)
                 Thread.Sleep(100);
-            return answer;
+            Thread.Sleep(200);
         }
     }
 }
