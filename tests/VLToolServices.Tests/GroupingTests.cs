@@ -68,9 +68,10 @@ namespace VLToolServices.Tests
         {
             string file = StartSqlServer();
             TestDatabase.Execute(file, "CREATE TRIGGER refuse BEFORE INSERT ON Restrictions BEGIN SELECT RAISE(ABORT, 'refused'); END;");
-            string before = TestDatabase.Rows(file, "Grouping") + TestDatabase.Rows(file, "Dossiers") + TestDatabase.Rows(file, "Annotations") + TestDatabase.Rows(file, "DOSSIERSEX");
+            string Snapshot() => TestDatabase.Rows(file, "Grouping") + TestDatabase.Rows(file, "Dossiers") + TestDatabase.Rows(file, "Annotations") + TestDatabase.Rows(file, "DOSSIERSEX");
+            string before = Snapshot();
             TestDatabase.RunCleanUp();
-            Assert.Equal(before, TestDatabase.Rows(file, "Grouping") + TestDatabase.Rows(file, "Dossiers") + TestDatabase.Rows(file, "Annotations") + TestDatabase.Rows(file, "DOSSIERSEX"));
+            Assert.Equal(before, Snapshot());
         }
     }
 }

@@ -28,13 +28,13 @@ namespace VLToolServices.TCPServer
                         {
                             string content = "";
                             byte[] buffer = new byte[1024];
-                            int read;
-                            while (content.IndexOf("<EOF>") < 0 && (read = handler.Receive(buffer)) > 0)
+                            int read, end;
+                            while ((end = content.IndexOf("<EOF>")) < 0 && (read = handler.Receive(buffer)) > 0)
                                 content += Encoding.UTF8.GetString(buffer, 0, read);
-                            if (content.IndexOf("<EOF>") < 0)
+                            if (end < 0)
                                 continue;
                             Log.WriteToTrace("Reçu sur le port " + port + " : " + content);
-                            handler.Send(Encoding.UTF8.GetBytes(answer(content.Substring(0, content.IndexOf("<EOF>")))));
+                            handler.Send(Encoding.UTF8.GetBytes(answer(content.Substring(0, end))));
                             handler.Shutdown(SocketShutdown.Both);
                         }
                         catch (Exception ex)
