@@ -1,4 +1,6 @@
+using System;
 using System.Threading;
+using VLToolServices.Threads;
 using Xunit;
 
 namespace VLToolServices.Tests
@@ -49,6 +51,23 @@ namespace VLToolServices.Tests
             TestService.Start("ORACLE", "Data Source=" + file);
             Assert.Equal("SUCCESS", TestDatabase.RunCleanUp());
             AssertGroupedFoldersIntegrated(file);
+        }
+
+        [Fact]
+        public void PeriodicCheckIntegratesTheGroupedFoldersOnlyBetween7And21()
+        {
+            string file = TestDatabase.Create("oracle");
+            TestService.Start("ORACLE", "Data Source=" + file, "0");
+            string before = TestDatabase.Rows(file, "Grouping");
+            int hour = DateTime.Now.Hour;
+            // Started once per test run: after its first check the worker sleeps 65 minutes.
+            ThreadGrouping.startThread2();
+            Thread.Sleep(1000);
+            TestDatabase.WaitForRunEnd();
+            if (hour > 6 && hour < 22)
+                AssertGroupedFoldersIntegrated(file);
+            else
+                Assert.Equal(before, TestDatabase.Rows(file, "Grouping"));
         }
 
         [Fact]

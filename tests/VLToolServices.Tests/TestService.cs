@@ -23,18 +23,18 @@ namespace VLToolServices.Tests
             Console.SetOut(TextWriter.Synchronized(LampOutput));
         }
 
-        public static void Start(string dbType, string connectionString)
+        public static void Start(string dbType, string connectionString, string tempsAvantVerif = "60")
         {
-            TestSettings.Write(("DBType", dbType), ("ConnectionString", connectionString), ("TempsAvantVerif", "60"),
+            TestSettings.Write(("DBType", dbType), ("ConnectionString", connectionString), ("TempsAvantVerif", tempsAvantVerif),
                 ("ConfigurationTelmedex", ""), ("PortGrouping", PortGrouping.ToString()), ("PortVLLamp", PortVLLamp.ToString()));
             if (!SettingApplication.SetDBVariables())
                 throw new InvalidOperationException("settings refused");
-            if (started)
-                return;
-            started = true;
             // As under mono-service, the service's workers run without the test runner's
             // synchronization context.
             SynchronizationContext.SetSynchronizationContext(null);
+            if (started)
+                return;
+            started = true;
             ThreadTCPServer.startThread();
         }
 
