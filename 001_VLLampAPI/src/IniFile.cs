@@ -49,9 +49,10 @@ namespace VLLampAPI
                             // the key need not start the line.
                             if (line.ToLower().Contains(strAttributeName.ToLower()))
                             {
-                                // Keeps the text between the first and second '=', untrimmed. A
-                                // matched line with no '=' throws here and the method returns "".
-                                line = line.Split('=')[1].ToLower();
+                                // Keeps the text between the first and second '=', trimmed, so
+                                // "key = value" reads as "key=value". A matched line with no '='
+                                // throws here and the method returns "".
+                                line = line.Split('=')[1].Trim().ToLower();
                                 break;
                             }
                         }

@@ -29,7 +29,10 @@ namespace VLLampAPI
                 }
                 catch
                 {
-                    // Forces the listener to be set up again on the next call.
+                    // Drops the failed listener and forces a new one to be set up on the next call.
+                    TraceListener failed = Trace.Listeners["VLLampListener"];
+                    Trace.Listeners.Remove(failed);
+                    try { failed?.Close(); } catch { }
                     listenerIsSet = false;
                     //ignore les erreurs de log.
                 }

@@ -40,14 +40,15 @@ namespace VLToolServices.Tests
         }
 
         [Fact]
-        public void IniFileSkipsCommentedLinesReadsOuiNonAndGivesEmptyForMissingKeys()
+        public void IniFileSkipsCommentedLinesTrimsValuesReadsOuiNonAndGivesEmptyForMissingKeys()
         {
-            WithIni(new[] { "; intensite=10", "intensite=20", "pausecolor=oui", "logcolor=non" }, () =>
+            WithIni(new[] { "; intensite=10", "intensite=20", "pausecolor=oui", "logcolor=non", "restrictioncolor = Cyan" }, () =>
             {
                 Assert.Equal("20", IniFile.GetAttributeValueIni("intensite"));
                 Assert.Equal("true", IniFile.GetAttributeValueIni("pausecolor"));
                 Assert.Equal("false", IniFile.GetAttributeValueIni("logcolor"));
                 Assert.Equal("", IniFile.GetAttributeValueIni("recordcolor"));
+                Assert.Equal("cyan", IniFile.GetAttributeValueIni("restrictioncolor"));
             });
         }
     }
