@@ -1,5 +1,6 @@
 using System.Linq;
 using VLToolServices.Classes_Statiques_Générales;
+using VLToolServices.XML;
 using Xunit;
 
 namespace VLToolServices.Tests
@@ -16,6 +17,14 @@ namespace VLToolServices.Tests
             Assert.True(SettingApplication.SetDBVariables());
             TestSettings.Write(new[] { ("DBType", "SQLSERVER"), ("PortVLLamp", "lamp") }.Concat(settings).ToArray());
             Assert.False(SettingApplication.SetDBVariables());
+        }
+
+        [Fact]
+        public void UpdateAttributeValueStoresAValueHoldingAmpersandAndAngleBracketsAsText()
+        {
+            TestSettings.Write(("ConnectionString", "Data Source=x"));
+            Assert.True(Config.UpdateAttributeValue("ConnectionString", "Data Source=a&b<c>"));
+            Assert.Equal("Data Source=a&b<c>", Config.GetAttributeValue("ConnectionString"));
         }
     }
 }

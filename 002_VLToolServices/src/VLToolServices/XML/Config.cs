@@ -157,9 +157,8 @@ namespace VLToolServices.XML
                     if (objNode.Attributes["name"].Value.ToUpper() == strAttributeName.ToUpper())
                     {
                         // All existing children are replaced by a single value element.
-                        // strNewContent is parsed as XML markup, so it must be a well-formed
-                        // fragment; otherwise this throws and false is returned.
-                        objNode.InnerXml = "<value>" + strNewContent + "</value>";
+                        // strNewContent is escaped, so it is stored as text, '&' and '<' included.
+                        objNode.InnerXml = "<value>" + System.Security.SecurityElement.Escape(strNewContent) + "</value>";
                         // The file is saved only when a match is found, and only the first
                         // matching setting is changed.
                         configDoc.Save(System.Reflection.Assembly.GetExecutingAssembly().Location + ".config");
