@@ -18,7 +18,15 @@ namespace VLToolServices.Tests
                 sqlServerStarted = true;
                 new Thread(() => SqlServerStandIn.Program.Main(new[] { SqlServerPort.ToString(), file })) { IsBackground = true }.Start();
             }
-            TestService.Start("SQLSERVER", "Data Source=127.0.0.1," + SqlServerPort + ";User ID=sa;Password=x;Encrypt=false");
+            // A run holds two pooled connections at most: one that is not released blocks the next run.
+            TestService.Start("SQLSERVER", "Data Source=127.0.0.1," + SqlServerPort + ";User ID=sa;Password=x;Encrypt=false;Max Pool Size=2");
+            return file;
+        }
+
+        private static string StartOracle()
+        {
+            string file = TestDatabase.Create("oracle");
+            TestService.Start("ORACLE", "Data Source=" + file);
             return file;
         }
 
@@ -47,8 +55,7 @@ namespace VLToolServices.Tests
         [Fact]
         public void CleanUpOnOracleIntegratesTheGroupedFolders()
         {
-            string file = TestDatabase.Create("oracle");
-            TestService.Start("ORACLE", "Data Source=" + file);
+            string file = StartOracle();
             Assert.Equal("SUCCESS", TestDatabase.RunCleanUp());
             AssertGroupedFoldersIntegrated(file);
         }
@@ -82,15 +89,24 @@ namespace VLToolServices.Tests
             TestDatabase.WaitForRunEnd();
         }
 
-        [Fact]
-        public void CleanUpOnSqlServerRollsBackWhenAnInsertIsRefused()
+        [Theory]
+        [InlineData("SQLSERVER")]
+        [InlineData("ORACLE")]
+        public void CleanUpRollsBackAndReleasesTheDatabaseWhenAnInsertOrTheDeleteIsRefused(string dbType)
         {
-            string file = StartSqlServer();
-            TestDatabase.Execute(file, "CREATE TRIGGER refuse BEFORE INSERT ON Restrictions BEGIN SELECT RAISE(ABORT, 'refused'); END;");
+            string file = dbType == "ORACLE" ? StartOracle() : StartSqlServer();
+            TestDatabase.Execute(file, "INSERT INTO Grouping VALUES ('G','Group','C',3);");
             string Snapshot() => TestDatabase.Rows(file, "Grouping") + TestDatabase.Rows(file, "Dossiers") + TestDatabase.Rows(file, "Annotations") + TestDatabase.Rows(file, "DOSSIERSEX");
             string before = Snapshot();
+            foreach (string refused in new[] { "INSERT ON Restrictions", "DELETE ON Grouping" })
+            {
+                TestDatabase.Execute(file, "CREATE TRIGGER refuse BEFORE " + refused + " BEGIN SELECT RAISE(ABORT, 'refused'); END;");
+                TestDatabase.RunCleanUp();
+                Assert.Equal(before, Snapshot());
+                TestDatabase.Execute(file, "DROP TRIGGER refuse;");
+            }
             TestDatabase.RunCleanUp();
-            Assert.Equal(before, Snapshot());
+            AssertGroupedFoldersIntegrated(file);
         }
     }
 }

@@ -62,7 +62,8 @@ namespace VLToolServices.Base_de_données
                 cmd.CommandType = CommandType.Text;
                 // If the connection could not be opened, it is null. ExecuteScalar then throws,
                 // and the method returns -1.
-                cmd.Connection = BDAccess.ConnectToMSAccessDatabase();
+                using OleDbConnection connection = BDAccess.ConnectToMSAccessDatabase();
+                cmd.Connection = connection;
                 object obj = cmd.ExecuteScalar();
                 cmd.Dispose();
 

@@ -189,9 +189,11 @@ namespace VLToolServices.Threads
                 // Transaction qu'on vas utliser afin de conserver la cohérence des données dans la base.
                 SqlCommand command = new SqlCommand();
                 // On effectue la connexion à la base de données SQL Server
-                SqlConnection screateDBConnection = BDSqlServer.ConnectToSqlDatabase();
+                // Connection and transaction are released on every exit: the transaction, disposed
+                // first, rolls back what is not committed.
+                using SqlConnection screateDBConnection = BDSqlServer.ConnectToSqlDatabase();
                 // On créé la transaction avec un nom spécifique afin d'être sur de ne pas utiliser un truc que qu'un autre est en train d'utiliser
-                SqlTransaction transaction = screateDBConnection.BeginTransaction("SampleTransaction");
+                using SqlTransaction transaction = screateDBConnection.BeginTransaction("SampleTransaction");
                 // The keys hold two parts separated by "(&)&&", and part [1] is passed to the
                 // database calls. A key without the separator throws, and the catch below only
                 // logs it.
@@ -215,11 +217,12 @@ namespace VLToolServices.Threads
                 {
                     // On effectue la suppression des lignes qui sont marqué "delete"
                     iResults = BDSqlServer.DeleteGrouping(ref command);
-                    // A negative result means failure. Nothing has been committed, and the
-                    // function leaves before any merge.
+                    // A negative result means failure. Nothing has been committed: the
+                    // function rolls back and leaves before any merge.
                     if (iResults < 0)
                     {
                         // S'il y a problème on quitte la fonction sans rien faire de plus
+                        transaction.Rollback();
                         return;
                     }
 
@@ -317,7 +320,6 @@ namespace VLToolServices.Threads
 
                     // On termine le processus
                     transaction.Dispose();
-                    // Resources are released here, on the commit path only.
                     screateDBConnection.Close();
                     screateDBConnection.Dispose();
                     command.Dispose();
@@ -348,10 +350,11 @@ namespace VLToolServices.Threads
                 int iResults;
                 Boolean boolBreak = false;
                 // On effectue la connexion à la base de données Oracle
-                OracleConnection oracleConnection = BDOracle.ConnectToOracleDB();
+                // Connection and transaction are released on every exit, as on SQL Server.
+                using OracleConnection oracleConnection = BDOracle.ConnectToOracleDB();
                 OracleCommand command = new OracleCommand();
                 // ReadCommitted: other sessions do not see these changes until the commit.
-                OracleTransaction transaction = oracleConnection.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
+                using OracleTransaction transaction = oracleConnection.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
                 Dictionary<string, string> dictFolderClosed;
                 // On initialise un dictionnaire qui vas contenir les dossiersfictif qu'on doit supprimer
                 Dictionary<string, string> dictToDelete = new Dictionary<string, string>();
@@ -370,11 +373,12 @@ namespace VLToolServices.Threads
                 {
                     // On effectue la suppression des lignes qui sont marqué "delete"
                     iResults = BDOracle.DeleteGrouping(ref command);
-                    // A negative result from DeleteGrouping is a failure, and the method leaves
-                    // before any merge.
+                    // A negative result from DeleteGrouping is a failure, and the method rolls
+                    // back and leaves before any merge.
                     if (iResults < 0)
                     {
                         // S'il y a problème on quitte la fonction sans rien faire de plus
+                        transaction.Rollback();
                         return;
                     }
 
@@ -502,10 +506,11 @@ namespace VLToolServices.Threads
                 int iResults;
                 Boolean boolBreak = false;
                 // On effectue la connexion à la base de données MS Access
-                System.Data.OleDb.OleDbConnection accessConnection = BDAccess.ConnectToMSAccessDatabase();
+                // Connection and transaction are released on every exit, as on SQL Server.
+                using System.Data.OleDb.OleDbConnection accessConnection = BDAccess.ConnectToMSAccessDatabase();
                 System.Data.OleDb.OleDbCommand command = new System.Data.OleDb.OleDbCommand();
                 // All BDAccess calls share this transaction through the command object.
-                System.Data.OleDb.OleDbTransaction transaction = accessConnection.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
+                using System.Data.OleDb.OleDbTransaction transaction = accessConnection.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
                 Dictionary<string, string> dictFolderClosed;
                 // On initialise un dictionnaire qui vas contenir les dossiersfictif qu'on doit supprimer
                 Dictionary<string, string> dictToDelete = new Dictionary<string, string>();

@@ -63,7 +63,8 @@ namespace VLToolServicesCommon.Base_de_données
                 cmd.CommandType = CommandType.Text;
                 // A null connection here makes ExecuteScalar throw, which is caught and returns
                 // -1.
-                cmd.Connection = ConnectToOracleDB();
+                using OracleConnection connection = ConnectToOracleDB();
+                cmd.Connection = connection;
                 object resultat = cmd.ExecuteScalar();
                 cmd.Dispose();
                 if (resultat != null)
