@@ -104,7 +104,7 @@ namespace VLToolServices.Threads
                 string strContent = (string)e.Argument;
                 // The status is the first character after the first '|'; for example "x|R" gives
                 // 'R'. A message without '|' or with nothing after it throws, which is caught, and
-                // answerThread then keeps its previous value.
+                // answerThread is then "ERROR".
                 char strStatut = strContent.Split(new[] { '|' })[1][0];
                 // The lamp is created only when absent, that is, on the first message or after a
                 // 'C' message or a client shutdown cleared it.
@@ -179,6 +179,7 @@ namespace VLToolServices.Threads
             catch (Exception ex)
             {
                 Log.WriteToLog("Problème dans le traitement de l'update du statut de la lumière", ex.ToString());
+                answerThread = "ERROR";
             }
         }
 
@@ -287,8 +288,8 @@ namespace VLToolServices.Threads
                 if (lumiere.LightSet == false)
                 {
                     Log.WriteToTrace("Problème est survenu lors de l'activation de la lamp.");
-                    // lumiere is left set even though the lamp could not be activated, so the next
-                    // message skips initialisation.
+                    // Dropped, so the next message tries the initialisation again.
+                    lumiere = null;
                     return true;
                 }
                 LastFileModified = IniFile.GetLastTimeFileModified();
