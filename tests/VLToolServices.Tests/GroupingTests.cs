@@ -30,6 +30,11 @@ namespace VLToolServices.Tests
             return file;
         }
 
+        private static string Start(string dbType)
+        {
+            return dbType == "ORACLE" ? StartOracle() : StartSqlServer();
+        }
+
         // A has a copy of each of F's rows, F's rows now carry B, both Grouping rows are at 3.
         private static void AssertGroupedFoldersIntegrated(string file)
         {
@@ -42,22 +47,16 @@ namespace VLToolServices.Tests
             Assert.StartsWith("A|1|note|30|2026-12-01|", TestDatabase.Rows(file, "Annotations"));
         }
 
-        [Fact]
-        public void CleanUpOnSqlServerIntegratesTheGroupedFoldersThenDeletesTheGroupingRows()
+        [Theory]
+        [InlineData("SQLSERVER")]
+        [InlineData("ORACLE")]
+        public void CleanUpIntegratesTheGroupedFoldersThenDeletesTheGroupingRows(string dbType)
         {
-            string file = StartSqlServer();
+            string file = Start(dbType);
             Assert.Equal("SUCCESS", TestDatabase.RunCleanUp());
             AssertGroupedFoldersIntegrated(file);
             TestDatabase.RunCleanUp();
             Assert.Equal("", TestDatabase.Rows(file, "Grouping"));
-        }
-
-        [Fact]
-        public void CleanUpOnOracleIntegratesTheGroupedFolders()
-        {
-            string file = StartOracle();
-            Assert.Equal("SUCCESS", TestDatabase.RunCleanUp());
-            AssertGroupedFoldersIntegrated(file);
         }
 
         [Fact]
@@ -94,7 +93,7 @@ namespace VLToolServices.Tests
         [InlineData("ORACLE")]
         public void CleanUpRollsBackAndReleasesTheDatabaseWhenAnInsertOrTheDeleteIsRefused(string dbType)
         {
-            string file = dbType == "ORACLE" ? StartOracle() : StartSqlServer();
+            string file = Start(dbType);
             TestDatabase.Execute(file, "INSERT INTO Grouping VALUES ('G','Group','C',3);");
             string Snapshot() => TestDatabase.Rows(file, "Grouping") + TestDatabase.Rows(file, "Dossiers") + TestDatabase.Rows(file, "Annotations") + TestDatabase.Rows(file, "DOSSIERSEX");
             string before = Snapshot();
