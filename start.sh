@@ -5,7 +5,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build VLToolServices.slnx --nologo -v q
-OUT=$PWD/002_VLToolServices/src/VLToolServices/bin/Debug/net48
+OUT=$PWD/VLToolServices/src/VLToolServices/bin/Debug/net48
 setting() { tr -d '\r\n' < "$OUT/VLToolServices.exe.config" | sed -n "s|.*<setting name=\"$1\"[^>]*> *<value>\([^<]*\)</value>.*|\1|p"; }
 mkdir -p run/eventlog
 STANDIN=
