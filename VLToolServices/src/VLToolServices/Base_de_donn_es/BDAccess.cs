@@ -155,11 +155,11 @@ namespace VLToolServices.Base_de_données
                     }
                     
                 }
-                foreach (KeyValuePair<string,string> book in dicDossiersClosed)
+                foreach (KeyValuePair<string,string> kvp in dicDossiersClosed)
                 {
                     // Index 1 is only the final number as long as that number does not itself
                     // contain "(&)&&". Split cuts at every occurrence of the separator.
-                    Log.WriteToTrace("Fichier a intégré : " + book.Key.Split(new string[] {"(&)&&"}, StringSplitOptions.None)[1] + "| Fichier fictif : " + book.Value);
+                    Log.WriteToTrace("Fichier a intégré : " + kvp.Key.Split(new string[] {"(&)&&"}, StringSplitOptions.None)[1] + "| Fichier fictif : " + kvp.Value);
                 }
                 return dicDossiersClosed;
             }

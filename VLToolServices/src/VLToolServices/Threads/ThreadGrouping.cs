@@ -191,9 +191,9 @@ namespace VLToolServices.Threads
                 // On effectue la connexion à la base de données SQL Server
                 // Connection and transaction are released on every exit: the transaction, disposed
                 // first, rolls back what is not committed.
-                using SqlConnection screateDBConnection = BDSqlServer.ConnectToSqlDatabase();
+                using SqlConnection sqlConnection = BDSqlServer.ConnectToSqlDatabase();
                 // On créé la transaction avec un nom spécifique afin d'être sur de ne pas utiliser un truc que qu'un autre est en train d'utiliser
-                using SqlTransaction transaction = screateDBConnection.BeginTransaction("SampleTransaction");
+                using SqlTransaction transaction = sqlConnection.BeginTransaction("SampleTransaction");
                 // The keys hold two parts separated by "(&)&&", and part [1] is passed to the
                 // database calls. A key without the separator throws, and the catch below only
                 // logs it.
@@ -205,7 +205,7 @@ namespace VLToolServices.Threads
                 command.CommandType = System.Data.CommandType.Text;
                 // The same command object and transaction are reused by every BDSqlServer call
                 // below, so all changes commit or roll back together.
-                command.Connection = screateDBConnection;
+                command.Connection = sqlConnection;
                 command.Transaction = transaction;
                 Log.WriteToTrace("Les variables pour les requetes SQL sont initialisées");
 
@@ -320,8 +320,8 @@ namespace VLToolServices.Threads
 
                     // On termine le processus
                     transaction.Dispose();
-                    screateDBConnection.Close();
-                    screateDBConnection.Dispose();
+                    sqlConnection.Close();
+                    sqlConnection.Dispose();
                     command.Dispose();
                 }
                 else

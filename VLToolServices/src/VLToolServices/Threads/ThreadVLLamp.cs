@@ -99,49 +99,49 @@ namespace VLToolServices.Threads
                 BackgroundWorker worker = sender as BackgroundWorker;
 
                 //On initialise les variables pour l'application
-                bool iResponse = false;
+                bool bErreur = false;
                 // on sépare le string recu afin d'avoir juste le |xxx|statut, afin d'enlever l'adresse ip qu'on a pas acces de notre coté ici
                 string strContent = (string)e.Argument;
                 // The status is the first character after the first '|'; for example "x|R" gives
                 // 'R'. A message without '|' or with nothing after it throws, which is caught, and
                 // answerThread is then "ERROR".
-                char strStatut = strContent.Split(new[] { '|' })[1][0];
+                char cStatut = strContent.Split(new[] { '|' })[1][0];
                 // The lamp is created only when absent, that is, on the first message or after a
                 // 'C' message or a client shutdown cleared it.
                 if (lumiere == null)
                 {
-                    iResponse = setVariablesApplication();
+                    bErreur = setVariablesApplication();
                 }
  
                 // Here true means failure, for both setVariablesApplication and the lamp calls.
                 // That is why the results of the lamp calls are negated.
-                if (iResponse == false)
+                if (bErreur == false)
                 {
                     // Traite le cas selon le statut envoyé en argument.
                     
-                    Log.WriteToTrace("Statut qu'on mettre la lumière à : " + strStatut);
-                    switch (strStatut)
+                    Log.WriteToTrace("Statut qu'on mettre la lumière à : " + cStatut);
+                    switch (cStatut)
                     {
                         case 'C':
                             // The lamp object is dropped after closing, so the next message
                             // initialises it again.
-                            iResponse = !lumiere.closeLight();
+                            bErreur = !lumiere.closeLight();
                             // On stop la thread qui s'occupe d'écouter si voxlog Client disparait de la liste des processus
                             bw2.CancelAsync();
                             // on destroy la class VLLight
                             lumiere = null;
                             break;
                         case 'L':
-                            iResponse = !lumiere.setLightToLog();
+                            bErreur = !lumiere.setLightToLog();
                             break;
                         case 'R':
-                            iResponse = !lumiere.setLightToRecording();
+                            bErreur = !lumiere.setLightToRecording();
                             break;
                         case 'P':
-                            iResponse = !lumiere.setLightToPause();
+                            bErreur = !lumiere.setLightToPause();
                             break;
                         case 'H':
-                            iResponse = !lumiere.setLightToHuisClos();
+                            bErreur = !lumiere.setLightToHuisClos();
                             break;
                         case 'E':
                         // These statuses count as success without touching the lamp, and they
@@ -150,9 +150,9 @@ namespace VLToolServices.Threads
                             // On ne fait rien
                             break;
                         default:
-                            Log.WriteToLog("Le statut reçu n'est pas valide", "Statut : " + strStatut + "| Contenu de la thread : " + strContent);
+                            Log.WriteToLog("Le statut reçu n'est pas valide", "Statut : " + cStatut + "| Contenu de la thread : " + strContent);
                             // An unknown status is reported as "ERROR".
-                            iResponse = true;
+                            bErreur = true;
                             break;
                     }
                 }
@@ -162,7 +162,7 @@ namespace VLToolServices.Threads
                     Log.WriteToLog("Erreur lors de l'initialisation des variables de l'application", "");
                 }
 
-                if (iResponse == true)
+                if (bErreur == true)
                 {
                     //Erreur
                     answerThread = "ERROR";
@@ -273,7 +273,7 @@ namespace VLToolServices.Threads
         /// <returns></returns>
         private static bool setVariablesApplication()
         {
-            // Returns true on failure and false on success, the same convention as iResponse in
+            // Returns true on failure and false on success, the same convention as bErreur in
             // bw_DoWork.
             try
             {

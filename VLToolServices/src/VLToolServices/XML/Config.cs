@@ -76,7 +76,7 @@ namespace VLToolServices.XML
                 XmlNodeList objNodeList = configDoc.GetElementsByTagName("setting");
                 // Stays empty when no setting matches, so a missing setting and an empty value
                 // look the same to the caller.
-                string byReturn = "";
+                string strReturn = "";
 
                 foreach (XmlNode objNode in objNodeList)
                 {
@@ -86,12 +86,12 @@ namespace VLToolServices.XML
                     {
                         // InnerText joins all descendant text, so <setting
                         // name="x"><value>5</value></setting> gives "5".
-                        byReturn = objNode.InnerText;
+                        strReturn = objNode.InnerText;
                         break;
                     }
                 }
 
-                return byReturn;
+                return strReturn;
             }
             catch (Exception ex)
             {
@@ -115,7 +115,7 @@ namespace VLToolServices.XML
                 XmlDocument configDoc = _GetConfigDocument(strFileName);
                 // Same lookup rules as the overload above, applied to the given file.
                 XmlNodeList objNodeList = configDoc.GetElementsByTagName("setting");
-                string byReturn = "";
+                string strReturn = "";
 
                 foreach (XmlNode objNode in objNodeList)
                 {
@@ -123,12 +123,12 @@ namespace VLToolServices.XML
                     // attribute aborts the lookup.
                     if (objNode.Attributes["name"].Value.ToUpper() == strAttributeName.ToUpper())
                     {
-                        byReturn = objNode.InnerText;
+                        strReturn = objNode.InnerText;
                         break;
                     }
                 }
 
-                return byReturn;
+                return strReturn;
             }
             catch (Exception ex)
             {

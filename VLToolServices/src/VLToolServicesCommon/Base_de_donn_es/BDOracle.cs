@@ -128,24 +128,24 @@ namespace VLToolServicesCommon.Base_de_données
                 cmd.Parameters.Clear();
                 cmd.Parameters.Add("RecordClosed", OracleType.Int32).Value = ThreadGrouping.StatutGrouping.Closed;
                 cmd.Parameters.Add("Fieldref", OracleType.VarChar).Value = "Group";
-                using (OracleDataReader oradr1 = cmd.ExecuteReader())
+                using (OracleDataReader oradr = cmd.ExecuteReader())
                 {
-                    if (oradr1 != null && oradr1.HasRows)
+                    if (oradr != null && oradr.HasRows)
                     {
-                        while (oradr1.Read())
+                        while (oradr.Read())
                         {
                             // The running counter keeps keys unique, so a real case number listed
                             // twice does not make Add throw. For example, the third row with Value
                             // A17 and placeholder F9 becomes key "2(&)&&A17" mapped to F9.
                             // Splitting on "(&)&&" and taking index 1 gives back A17.
-                            dicoDossierGroup.Add(i++ + "(&)&&" + oradr1.GetString(1), oradr1.GetString(0));
+                            dicoDossierGroup.Add(i++ + "(&)&&" + oradr.GetString(1), oradr.GetString(0));
                         }
                     }
                 }
 
-                foreach (KeyValuePair<string, string> i2 in dicoDossierGroup)
+                foreach (KeyValuePair<string, string> kvp in dicoDossierGroup)
                 {
-                    Log.WriteToTrace("Fichier a intégré : " + i2.Key.Split(new[] { "(&)&&" }, StringSplitOptions.None)[1] + "| Fichier fictif : " + i2.Value);
+                    Log.WriteToTrace("Fichier a intégré : " + kvp.Key.Split(new[] { "(&)&&" }, StringSplitOptions.None)[1] + "| Fichier fictif : " + kvp.Value);
                 }
                 // An empty dictionary means there is nothing to integrate. Null is returned only
                 // when the query failed.
@@ -391,12 +391,12 @@ namespace VLToolServicesCommon.Base_de_données
                 cmd.CommandText = "SELECT * from Annotations where NoDossier = :DossierFictif";
                 cmd.Parameters.Clear();
                 cmd.Parameters.Add("DossierFictif", OracleType.VarChar).Value = strDossierFictif;
-                using (OracleDataReader oradr1 = cmd.ExecuteReader())
+                using (OracleDataReader oradr = cmd.ExecuteReader())
                 {
-                    while (oradr1.Read())
+                    while (oradr.Read())
                     {
-                        var itemValue = new object[oradr1.FieldCount];
-                        oradr1.GetValues(itemValue);
+                        var itemValue = new object[oradr.FieldCount];
+                        oradr.GetValues(itemValue);
                         lstInsertDossier.Add(itemValue);
                     }
                 }
@@ -445,12 +445,12 @@ namespace VLToolServicesCommon.Base_de_données
                 cmd.CommandText = "SELECT * from Restrictions where NoDossier = :DossierFictif";
                 cmd.Parameters.Clear();
                 cmd.Parameters.Add("DossierFictif", OracleType.VarChar).Value = strDossierFictif;
-                using (OracleDataReader oradr2 = cmd.ExecuteReader())
+                using (OracleDataReader oradr = cmd.ExecuteReader())
                 {
-                    while (oradr2.Read())
+                    while (oradr.Read())
                     {
-                        var itemValue = new object[oradr2.FieldCount];
-                        oradr2.GetValues(itemValue);
+                        var itemValue = new object[oradr.FieldCount];
+                        oradr.GetValues(itemValue);
                         lstInsertDossier.Add(itemValue);
                     }
                 }
@@ -491,12 +491,12 @@ namespace VLToolServicesCommon.Base_de_données
                 cmd.CommandText = "SELECT * from DOSSIERSEX where NoDossier = :DossierFictif";
                 cmd.Parameters.Clear();
                 cmd.Parameters.Add("DossierFictif", OracleType.VarChar).Value = strDossierFictif;
-                using (OracleDataReader oradr1 = cmd.ExecuteReader())
+                using (OracleDataReader oradr = cmd.ExecuteReader())
                 {
-                    while (oradr1.Read())
+                    while (oradr.Read())
                     {
-                        var itemValue = new object[oradr1.FieldCount];
-                        oradr1.GetValues(itemValue);
+                        var itemValue = new object[oradr.FieldCount];
+                        oradr.GetValues(itemValue);
                         lstInsertDossier.Add(itemValue);
                     }
                 }
