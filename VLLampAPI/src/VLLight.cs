@@ -164,7 +164,7 @@ namespace VLLampAPI
             {
                 //on prend la première lampe trouvée.
                 light = Punchy.API.GetLights().FirstOrDefault();
-                return light != null ? true : false;
+                return light != null;
             }
             catch (Exception e)
             {

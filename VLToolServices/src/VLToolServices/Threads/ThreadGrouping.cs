@@ -101,7 +101,6 @@ namespace VLToolServices.Threads
         /// <param name="e"></param>
         private static void bw_DoWork(object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker worker = sender as BackgroundWorker;
             // The comparison ignores case. An unknown DBType runs no check, but the last-run time
             // below is still updated.
             switch (Variables.DBType.ToUpper())
@@ -153,18 +152,8 @@ namespace VLToolServices.Threads
                     e.Cancel = true;
                     break;
                 }
-                bool bTestTemps;
                 // Si on est dans les heures ouvrable et qu'il faut effectuer la vérif
                 if (dtLastExec.AddMinutes(Variables.TempsAvantVerif).Ticks <= DateTime.Now.Ticks && DateTime.Now.Hour < 22 && DateTime.Now.Hour > 6)
-                {
-                    bTestTemps = true;
-                }
-                else
-                {
-                    bTestTemps = false;
-                }
-
-                if (bTestTemps)
                 {
                     Log.WriteToTrace("Vérification automatique de la table grouping");
                     startThread();

@@ -72,7 +72,6 @@ namespace VLToolServices.Threads
         /// <param name="e"></param>
         private static void bw_DoWork(object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker worker = sender as BackgroundWorker;
             // The flag below is cleared only when StartListening returns, so a second listener
             // cannot be started while this one is still running.
             AsynchronousSocketListenerGrouping.StartListening();
@@ -86,7 +85,6 @@ namespace VLToolServices.Threads
         /// <param name="e"></param>
         private static void bw_DoWork2(object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker worker = sender as BackgroundWorker;
             // Same pattern for the lamp listener: the flag stays set for as long as StartListening
             // runs.
             AsynchronousSocketListenerVLLamp.StartListening();

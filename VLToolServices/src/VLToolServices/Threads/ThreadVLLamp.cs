@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Reflection;
 using System.ComponentModel;
 using System.Threading;
@@ -96,8 +95,6 @@ namespace VLToolServices.Threads
         {
             try
             {
-                BackgroundWorker worker = sender as BackgroundWorker;
-
                 //On initialise les variables pour l'application
                 bool bErreur = false;
                 // on sépare le string recu afin d'avoir juste le |xxx|statut, afin d'enlever l'adresse ip qu'on a pas acces de notre coté ici
@@ -279,7 +276,6 @@ namespace VLToolServices.Threads
             {
                 Log.WriteToTrace("Initialise les variables de la lumière");
                 bool bInit = true;
-                string locationExe = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 Log.WriteToTrace("Répertoire d'installation du service : " + Assembly.GetExecutingAssembly().Location);
 
                 Log.WriteToTrace("Est-ce qu'on doit initialiserer la lumière ? : " + bInit.ToString());
