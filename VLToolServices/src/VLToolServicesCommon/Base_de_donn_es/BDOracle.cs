@@ -20,7 +20,7 @@ namespace VLToolServicesCommon.Base_de_données
         /// ConnectToOracleDB()
         ///  Ouvre une connexion à la base de données Oracle  
         /// </summary>
-        /// <returns> Retourne un objet de la classe Oracle.Data.Client.OracleConnection</returns>
+        /// <returns> Retourne un objet de la classe System.Data.OracleClient.OracleConnection</returns>
         public static OracleConnection ConnectToOracleDB()
         {
             // Returns an opened connection, or null when opening fails. Once returned, the caller
@@ -53,11 +53,11 @@ namespace VLToolServicesCommon.Base_de_données
             try
             {
                 OracleCommand cmd = new OracleCommand();
-                Log.WriteToTrace("Vérifie la table " + "Grouping");
+                Log.WriteToTrace("Vérifie la table Grouping");
                 // Counts Group rows in any status other than Recording, so rows still being
                 // recorded never start a pass. Returns that count, -2 if nothing came back and -1
                 // on any error, including a failed connection.
-                cmd.CommandText = "SELECT Count(*) from " + "Grouping" + " where RecordStatus != :StatutDossier and FIELDREF = :Fieldref";
+                cmd.CommandText = "SELECT Count(*) from Grouping where RecordStatus != :StatutDossier and FIELDREF = :Fieldref";
                 cmd.Parameters.Add("StatutDossier", OracleType.Int32).Value = ThreadGrouping.StatutGrouping.Recording;
                 cmd.Parameters.Add("Fieldref", OracleType.VarChar).Value = "Group";
                 cmd.CommandType = CommandType.Text;
@@ -77,7 +77,7 @@ namespace VLToolServicesCommon.Base_de_données
             }
             catch (Exception ex)
             {
-                Log.WriteToLog("Problème lors de la vérification de la table " + "Grouping", ex.ToString());
+                Log.WriteToLog("Problème lors de la vérification de la table Grouping", ex.ToString());
                 return -1;
             }
         }
@@ -93,7 +93,7 @@ namespace VLToolServicesCommon.Base_de_données
                 // Statuses numerically below ReadyForDelete count as not yet integrated, so this
                 // check depends on that ordering of StatutGrouping. A result of 0 means no
                 // unfinished row still uses the placeholder.
-                cmd.CommandText = "SELECT Count(*) from " + "Grouping" + " where RecordStatus < :StatutDossier and NoDossier = :DossierFictif";
+                cmd.CommandText = "SELECT Count(*) from Grouping where RecordStatus < :StatutDossier and NoDossier = :DossierFictif";
                 // Clear is needed because the shared command still holds the parameters of the
                 // previous call.
                 cmd.Parameters.Clear();
@@ -110,7 +110,7 @@ namespace VLToolServicesCommon.Base_de_données
             }
             catch (Exception ex)
             {
-                Log.WriteToLog("Problème lors de la vérification du dossier fictif dans la table " + "Grouping", ex.ToString());
+                Log.WriteToLog("Problème lors de la vérification du dossier fictif dans la table Grouping", ex.ToString());
                 return -1;
             }
         }
@@ -170,7 +170,7 @@ namespace VLToolServicesCommon.Base_de_données
                 // Only Closed rows that pair this placeholder with this real number move to
                 // ReadyForDelete, so a repeated call changes nothing and returns 0. Returns 1 if
                 // at least one row moved, and -1 on error.
-                cmd.CommandText = "UPDATE " + "GROUPING SET RecordStatus = :ReadyForDelete where RecordStatus = :Closed and NoDossier = :DossierFictif and Value = :NoDossier";
+                cmd.CommandText = "UPDATE GROUPING SET RecordStatus = :ReadyForDelete where RecordStatus = :Closed and NoDossier = :DossierFictif and Value = :NoDossier";
                 cmd.Parameters.Clear();
                 cmd.Parameters.Add("ReadyForDelete", OracleType.Int32).Value = ThreadGrouping.StatutGrouping.ReadyForDelete;
                 cmd.Parameters.Add("Closed", OracleType.Int32).Value = ThreadGrouping.StatutGrouping.Closed;
@@ -185,7 +185,7 @@ namespace VLToolServicesCommon.Base_de_données
             }
             catch (Exception ex)
             {
-                Log.WriteToLog("Erreur lors de l'update de la table " + "grouping", ex.ToString());
+                Log.WriteToLog("Erreur lors de l'update de la table grouping", ex.ToString());
                 return -1;
             }
         }
@@ -201,7 +201,7 @@ namespace VLToolServicesCommon.Base_de_données
                 int intResultat = 1;
                 // Removes every ReadyForDelete row, not only the rows of one placeholder. A result
                 // of 0 only means there was nothing to delete.
-                cmd.CommandText = "DELETE FROM " + "GROUPING WHERE RecordStatus = :ReadyForDelete";
+                cmd.CommandText = "DELETE FROM GROUPING WHERE RecordStatus = :ReadyForDelete";
                 cmd.Parameters.Clear();
                 cmd.Parameters.Add("ReadyForDelete", OracleType.Int32).Value = ThreadGrouping.StatutGrouping.ReadyForDelete;
                 if (cmd.ExecuteNonQuery() < 1)
@@ -237,7 +237,7 @@ namespace VLToolServicesCommon.Base_de_données
             }
             catch (Exception ex)
             {
-                Log.WriteToLog("Erreur lors de l'update du dossier fictif dans la table " + "Dossiers", ex.ToString());
+                Log.WriteToLog("Erreur lors de l'update du dossier fictif dans la table Dossiers", ex.ToString());
                 return -1;
             }
         }
@@ -261,7 +261,7 @@ namespace VLToolServicesCommon.Base_de_données
             }
             catch (Exception ex)
             {
-                Log.WriteToLog("Erreur lors de l'update du dossier fictif dans la table " + "Dossiersex", ex.ToString());
+                Log.WriteToLog("Erreur lors de l'update du dossier fictif dans la table Dossiersex", ex.ToString());
                 return -1;
             }
         }
@@ -285,7 +285,7 @@ namespace VLToolServicesCommon.Base_de_données
             }
             catch (Exception ex)
             {
-                Log.WriteToLog("Erreur lors de l'update du dossier fictif dans la table " + "Annotations", ex.ToString());
+                Log.WriteToLog("Erreur lors de l'update du dossier fictif dans la table Annotations", ex.ToString());
                 return -1;
             }
         }
@@ -309,7 +309,7 @@ namespace VLToolServicesCommon.Base_de_données
             }
             catch (Exception ex)
             {
-                Log.WriteToLog("Erreur lors de l'update du dossier fictif dans la table " + "restriction", ex.ToString());
+                Log.WriteToLog("Erreur lors de l'update du dossier fictif dans la table restriction", ex.ToString());
                 return -1;
             }
         }
@@ -427,7 +427,7 @@ namespace VLToolServicesCommon.Base_de_données
             }
             catch (Exception ex)
             {
-                Log.WriteToLog("Problème lors de l'insertion dans la table " + "Annotations", ex.ToString());
+                Log.WriteToLog("Problème lors de l'insertion dans la table Annotations", ex.ToString());
                 return -1;
             }
         }
@@ -473,7 +473,7 @@ namespace VLToolServicesCommon.Base_de_données
             }
             catch (Exception ex)
             {
-                Log.WriteToLog("Problème lors de l'insertion dans la table " + "restriction", ex.ToString());
+                Log.WriteToLog("Problème lors de l'insertion dans la table restriction", ex.ToString());
                 return -1;
             }
         }
@@ -527,7 +527,7 @@ namespace VLToolServicesCommon.Base_de_données
             }
             catch (Exception ex)
             {
-                Log.WriteToLog("Problème lors de l'insertion dans la table " + "dossiersex", ex.ToString());
+                Log.WriteToLog("Problème lors de l'insertion dans la table dossiersex", ex.ToString());
                 return -1;
             }
         }
